@@ -1,6 +1,5 @@
 using ChromatixCommon;
 using ChromatixFramework;
-using Utilities;
 using System.Windows;
 
 namespace XCFABinning

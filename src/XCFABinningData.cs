@@ -11,7 +11,6 @@ using ChromatixCommon;
 using ChromatixFramework;
 
 
-using ChromatixCommon.ImageCorrection;
 
 namespace XCFABinning
 {

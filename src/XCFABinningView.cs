@@ -365,8 +365,7 @@ namespace XCFABinning
         }
 
         /// <summary>
-        /// The getter reads the stored fusion value, but the setter ignores value and copies the
-        /// checkbox state.
+        /// The getter reads the stored fusion value, and the setter stores the value it is given.
         /// </summary>
         public bool UseRGBWFusion
         {
@@ -382,7 +381,7 @@ namespace XCFABinning
             {
                 if (m_model != null && m_model.Data.RegionData != null)
                 {
-                    m_model.Data.RegionData.ParameterBase.SetRGBWFusion_Enable(Convert.ToInt32(parameterCheckboxFusion.IsChecked));
+                    m_model.Data.RegionData.ParameterBase.SetRGBWFusion_Enable(Convert.ToInt32(value));
                 }
             }
         }
