@@ -506,11 +506,15 @@ namespace XCFABinning
             }
             //restore current selected region
             currentIndex = session.GetValue(null, null, moduleName, "XCFABinningData", "CurrentIdx", currentIndex);
-            // A CurrentIdx of -1 or out of range keeps the previous selection, which may now refer
-            // to an object that is no longer in the list.
+            // A CurrentIdx of -1 or out of range clears the selection, as no rebuilt entry was
+            // selected.
             if (currentIndex >= 0 && currentIndex < regionCount)
             {
                 m_RegionData = m_RegionDataList[currentIndex];
+            }
+            else
+            {
+                m_RegionData = null;
             }
             DebugRegionDataList();
         }

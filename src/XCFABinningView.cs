@@ -192,6 +192,12 @@ namespace XCFABinning
                 MessageBox.Show("Load macbeth marks on image");
                 return;
             }
+            int blackLevel;
+            if (!int.TryParse(blevel.Text, out blackLevel))
+            {
+                MessageBox.Show("Enter the black level as a whole number");
+                return;
+            }
 
             XCFABinningBlock ispmoduleblock = m_model.Module as XCFABinningBlock;
 
@@ -236,7 +242,7 @@ namespace XCFABinning
                                                                                                             garray, 
                                                                                                             barray, 
                                                                                                             warray,
-                                                                                                            int.Parse(blevel.Text),
+                                                                                                            blackLevel,
                                                                                                             g_light,
                                                                                                             w_light);
             rgbw_calibration.Calibrate();
