@@ -18,7 +18,6 @@ namespace XCFABinning
             string moduleName = "XCFABinning";
             string projectName = "XCFABinning";            
             string[] affectedParameters = {"xcfabinning20"};            
-            string configName = "XCFABinning";            
             ViewInfo[] views;
 
             string viewName = "XCFABinning";
@@ -83,7 +82,7 @@ namespace XCFABinning
 
         public override void OnSessionSaved(ISessionService service)
         {
-            ((Model as XCFABinningModel).Data).SaveSession(service, this.ModuleName);
+            (Model as XCFABinningModel).Data.SaveSession(service, this.ModuleName);
         }        
 
         public override bool CalibrateRegion(Parameter region, XMLValue calibrationData, IProgress progress)

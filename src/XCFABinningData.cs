@@ -94,9 +94,7 @@ namespace XCFABinning
         {
             StatusManager.Log("XCFABinning, PrintDebugInfo.");
 
-            string sRegion = "";
-            
-            sRegion = string.Format("{0} = {1}, {2} = {3}", "m_RegionIdx", m_RegionIdx,
+            string sRegion = string.Format("{0} = {1}, {2} = {3}", "m_RegionIdx", m_RegionIdx,
                 "m_ID", m_ID);
 
             StatusManager.Log( sRegion);

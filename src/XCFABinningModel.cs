@@ -169,7 +169,6 @@ namespace XCFABinning
             // later items.
             for (int i = regionDatalist.Count - 1; i >= 0; i--)
             {
-                bFound = false;
                 // Matching is by ID only, so an entry survives even if its trigger index has
                 // changed.
                 bFound = Array.Exists(regions, element => element.ID == regionDatalist[i].ID);

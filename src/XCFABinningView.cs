@@ -79,8 +79,7 @@ namespace XCFABinning
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
                 // A zero width hides the tuning column until a trigger point is picked again.
-                GridLength gridLength = new GridLength(0);
-                this.Column2.Width = gridLength;
+                this.Column2.Width = new GridLength(0);
             }));
         }
 
@@ -95,8 +94,7 @@ namespace XCFABinning
         /// </summary>
         void Load()
         {
-            GridLength gridLength = new GridLength(0);
-            this.Column2.Width = gridLength;
+            this.Column2.Width = new GridLength(0);
 
             (Model as XCFABinningModel).ReMapModuleDataID();
         }
@@ -147,8 +145,6 @@ namespace XCFABinning
         public void BindingControls()
         {
             this.DataContext = m_model.Data;
-            ChromatixCommon.Parameter[] parameters = new ChromatixCommon.Parameter[1];
-            parameters[0] = m_model.Data.RegionData.RegionParameter;
         }
 
         /// <summary>
@@ -199,17 +195,11 @@ namespace XCFABinning
                 return;
             }
 
-            XCFABinningBlock ispmoduleblock = m_model.Module as XCFABinningBlock;
-
             int srcBpp = image.First.BPP;
-            float g_light = 0;
-            float w_light = 0;
             ChromatixCommon.SensorData sensor = (ChromatixCommon.SensorData)Module.Service.ChromatixMain?.GetCurrentSensor().Clone();
-            {
-                //-----  using lightSetting parameters  -----//
-                g_light = Service.Session.CurrentProjectScenario.WB.R;
-                w_light = Service.Session.CurrentProjectScenario.WB.B;
-            }
+            //-----  using lightSetting parameters  -----//
+            float g_light = Service.Session.CurrentProjectScenario.WB.R;
+            float w_light = Service.Session.CurrentProjectScenario.WB.B;
 
             // The patch averages are taken at the sensor's bit depth, and the image is switched
             // back to its own depth once the gains have been written.
@@ -312,7 +302,7 @@ namespace XCFABinning
                 bWindowClosed = (bool)prop.GetValue(m_model.Data.RegionData.DataWindow);
             }
 
-            if (m_model.Data.RegionData.DataWindow == null || bWindowClosed == true)
+            if (m_model.Data.RegionData.DataWindow == null || bWindowClosed)
             {
                 Window w = new Window();
                 m_model.Data.RegionData.DataWindow = w;
