@@ -114,13 +114,13 @@ namespace XCFABinning
         /// <returns></returns>
         public override ChromatixView OnGetView(int index)
         {
-            XCFABinningView View = null;
+            XCFABinningView view = null;
             // Only index 0 exists. Any other index returns null and leaves CallbackMask unchanged.
             switch (index)
             {
                 case 0:
                     {
-                        View = new XCFABinningView();
+                        view = new XCFABinningView();
                         //...set the callback mask..
                         this.CallbackMask = 35u;
                     }
@@ -129,7 +129,7 @@ namespace XCFABinning
                 default:
                     break;
             }
-            return View;
+            return view;
         }
 
     }

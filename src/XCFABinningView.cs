@@ -83,7 +83,7 @@ namespace XCFABinning
             }));
         }
 
-        public void ReFreshUI()
+        public void RefreshUI()
         {
 
         }
@@ -132,7 +132,7 @@ namespace XCFABinning
                 blevel.Text = Service.Session.CurrentProjectScenario.SensorData.Blacklevel.ToString();
 
                 BindingControls();
-                ReFreshUI();
+                RefreshUI();
 
                 // The simulator is prepared for the chosen trigger only after the model holds it.
                 XCFABinningBlock ispmoduleblock = Module as XCFABinningBlock;
